@@ -370,7 +370,7 @@ namespace Meltara.CloudMounter.Ui.Activator {
 
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
-            // Do nothing
+            Model.OnDefaultButtonClick(this);
         }
 
         private void DefaultButton_Click(object sender, RoutedEventArgs e)

@@ -28,6 +28,24 @@ namespace Meltara.CloudMounter.Ui.Properties {
             }
         }
         
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://activation.vendor.example/")]
+        public string LicenseServer {
+            get {
+                return ((string)(this["LicenseServer"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://vendor.example/cloudmounter/update.txt")]
+        public string UpdateFeed {
+            get {
+                return ((string)(this["UpdateFeed"]));
+            }
+        }
+        
         private void SettingChangingEventHandler(object sender, global::System.Configuration.SettingChangingEventArgs e) {
         }
         
