@@ -28,7 +28,7 @@ namespace Meltara.CloudMounter.Ui.Activator
 		readonly string file;
 		readonly string server;
 		readonly string hid = Hash.HardwareId();
-		readonly Dictionary<string, string> licence = new Dictionary<string, string>();
+		readonly Dictionary<string, string> licence;
 		Action callback;
 
 		public Activator(string folder, string server)
@@ -41,6 +41,7 @@ namespace Meltara.CloudMounter.Ui.Activator
 			}
 			else
 			{
+				licence = new Dictionary<string, string>();
 				licence["trial"] = licence["seen"] = DateTime.UtcNow.ToString("o");
 				Save();
 			}
