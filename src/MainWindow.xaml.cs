@@ -183,7 +183,7 @@ namespace Meltara.CloudMounter.Ui
 				WizardWindow.ExpiredWindow().ShowWizard(this);
 			}
 
-			Model.ToogleSelectedDriveMountState();
+			Model.ToggleSelectedDriveMountState();
 		}
 
 		private void Menu_Quit(Object sender, RoutedEventArgs e)

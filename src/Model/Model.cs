@@ -99,7 +99,7 @@ namespace Meltara.CloudMounter.Ui.Model
 			store.ToggleMountState(drive);
 		}
 
-		public void ToogleSelectedDriveMountState()
+		public void ToggleSelectedDriveMountState()
 		{
 			ToggleMountState(SelectedDrive);
 		}
