@@ -1,4 +1,3 @@
-using Meltara.Updater;
 using log4net;
 using System;
 using System.Linq;
@@ -6,8 +5,6 @@ using System.Threading;
 using System.Timers;
 using System.Windows;
 using Meltara.CloudMounter.Ui.Activator;
-using Meltara.CloudMounter.Ui.Crypto;
-using Meltara.CloudMounter.Ui.Model;
 
 namespace Meltara.CloudMounter.Ui
 {

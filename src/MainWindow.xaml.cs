@@ -2,24 +2,14 @@ using Microsoft.Win32;
 using Meltara.CloudMounter.Ui.Activator;
 using Meltara.CloudMounter.Ui.Model;
 using Meltara.CloudMounter.Ui.Properties;
-using Meltara.Updater;
 using System;
-using System.CodeDom;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Resources;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media;
-using System.Windows.Threading;
-using Button = System.Windows.Controls.Button;
-using ComboBox = System.Windows.Controls.ComboBox;
-using MenuItem = System.Windows.Controls.MenuItem;
-using TabControl = System.Windows.Controls.TabControl;
-using TextBox = System.Windows.Controls.TextBox;
 
 namespace Meltara.CloudMounter.Ui
 {

@@ -1,7 +1,4 @@
-using System;
-using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Controls;
 
 namespace Meltara.CloudMounter.Ui.Activator {
     public partial class WizardWindow {
