@@ -284,7 +284,7 @@ namespace Meltara.CloudMounter.Ui
 			{
 				System.Diagnostics.Process.Start(drive.MountPoint);
 			}
-			catch (System.ComponentModel.Win32Exception)
+			catch (Win32Exception)
 			{
 			}
 		}

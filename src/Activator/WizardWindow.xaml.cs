@@ -86,7 +86,7 @@ namespace Meltara.CloudMounter.Ui.Activator {
             public override string Title
             {
                 // DaysLimit is read whenever the binding evaluates the title.
-                get { return $"You have {Meltara.CloudMounter.Ui.Activator.Activator.Instance.DaysLimit} days of free trial left"; }
+                get { return $"You have {Activator.Instance.DaysLimit} days of free trial left"; }
             }
 
             public override bool ShowMessageTab
@@ -147,7 +147,7 @@ namespace Meltara.CloudMounter.Ui.Activator {
         {
             public override string Title
             {
-                get { return $"14 days of free trial have expired"; }
+                get { return "14 days of free trial have expired"; }
             }
 
             public override bool ShowMessageTab
