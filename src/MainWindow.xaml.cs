@@ -94,12 +94,12 @@ namespace Meltara.CloudMounter.Ui
 
 		/// <summary>
 		/// A null button adds a 32 px spacer row and restarts at the left. Buttons go in pairs in
-		/// columns 0 and 2, with column 1 as a 16 px gap. 2 - last_i alternates 0, 2, 0.
+		/// columns 0 and 2, with column 1 as a 16 px gap. 2 - column alternates 0, 2, 0.
 		/// </summary>
 		private void AddDriveButtons()
 		{
-			var last_i = 0;
-			var last_row = 0;
+			var column = 0;
+			var row = 0;
 
 			int AddRow(GridLength height)
 			{
@@ -110,20 +110,20 @@ namespace Meltara.CloudMounter.Ui
 			foreach (var button in Model.GetButtons()) {
 				if (null == button){
 					AddRow(new GridLength(32));
-					last_i = 0;
+					column = 0;
 				}else{
-					if (0 == last_i) {
+					if (0 == column) {
 						// A new Auto row is added only when a pair starts.
-						last_row = AddRow(GridLength.Auto);
+						row = AddRow(GridLength.Auto);
 					}
 
-					button.SetValue(Grid.ColumnProperty, last_i);
-					button.SetValue(Grid.RowProperty, last_row);
+					button.SetValue(Grid.ColumnProperty, column);
+					button.SetValue(Grid.RowProperty, row);
 					// The outer edge gets 24 px: left margin in column 0, right margin in column
 					// 2.
-					button.Margin = new Thickness(0 == last_i ? 24 : 0, 8, 2 == last_i ? 24 : 0, 0);
+					button.Margin = new Thickness(0 == column ? 24 : 0, 8, 2 == column ? 24 : 0, 0);
 					DriveButtonsGrid.Children.Add(button);
-					last_i = 2 - last_i;
+					column = 2 - column;
 				}
 			}
 		}
